@@ -58,7 +58,7 @@ namespace Obsalin
                 for (var page = this.Session.Page; ; page++)
                 {
                     var first = page == this.Session.Page;
-                    var html = this.Fetch("/classifieds/cape-verde/index" + page + ".html", first ? cfg.IntervalListMin : cfg.IntervalNextPageMin, first ? cfg.IntervalListMax : cfg.IntervalNextPageMax);
+                    var html = this.Fetch(SiteUrl + "/classifieds/cape-verde/index" + page + ".html", first ? cfg.IntervalListMin : cfg.IntervalNextPageMin, first ? cfg.IntervalListMax : cfg.IntervalNextPageMax);
                     var targets = new List<LeadTarget>();
                     foreach (Match match in Regex.Matches(html, "href=\"(/cls/(\\d+)\\.html)\""))
                     {
@@ -68,7 +68,7 @@ namespace Obsalin
                             this.Session.JmlIgnored++;
                             continue;
                         }
-                        targets.Add(new LeadTarget { Id = id, Url = match.Groups[1].Value });
+                        targets.Add(new LeadTarget { Id = id, Url = SiteUrl + match.Groups[1].Value });
                     }
                     if (targets.Count == 0)
                     {
@@ -87,7 +87,7 @@ namespace Obsalin
                             Id = target.Id,
                             Title = Regex.Match(detail, "<title>(.*?)</title>").Groups[1].Value,
                             Phone = Regex.Match(Regex.Replace(detail, "<[^>]*>", " "), @"\+?\d[\d ]{6,}\d").Value,
-                            Url = SiteUrl + target.Url,
+                            Url = target.Url,
                         };
                         if (cfg.IsSaveOnlyHasPhone && lead.Phone == "")
                         {
@@ -114,21 +114,21 @@ namespace Obsalin
             }
         }
 
-        private string Fetch(string path, int min, int max)
+        private string Fetch(string url, int min, int max)
         {
             Thread.Sleep(this.random.Next(min, max + 1) * 1000);
             if (this.IsDisposed)
             {
                 return "";
             }
-            this.Session.LastProcess = SiteUrl + path;
-            this.logs.Add(new Log { Time = DateTime.Now, Message = this.Session.LastProcess });
+            this.Session.LastProcess = url;
+            this.logs.Add(new Log { Time = DateTime.Now, Message = url });
             this.Report();
             try
             {
                 using (var web = new WebClient { Encoding = Encoding.UTF8 })
                 {
-                    return web.DownloadString(this.Session.LastProcess);
+                    return web.DownloadString(url);
                 }
             }
             catch (WebException e)
