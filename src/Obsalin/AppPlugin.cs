@@ -26,10 +26,7 @@ namespace Obsalin
 
         public string Name()
         {
-            string code = this.Account.Code;
-            string e = "뷂";
-            int x = 539213295;
-            return code + Module1.SERT(e, x) + this.Account.Id;
+            return this.Account.Code + Module1.SERT("뷂", 539213295) + this.Account.Id;
         }
 
         public FrmTemplate PluginForm()
